@@ -1,4 +1,5 @@
-namespace SudokuSolverMobile
+// Kept out of the namespace SudokuSolverMobile, where it would hide the System.Drawing.Rectangle that OcrPage names.
+namespace SudokuSolverMobile.Geometry
 {
     /// <summary>
     /// Holds four corner points A to D; the struct itself does not enforce any corner order or an
