@@ -71,12 +71,12 @@ namespace Emgu.CV.Structure
     {
         public MCvScalar(double v0)
         {
-            V0 = v0;
+            _value = v0;
         }
 
-        public double V0;
+        private readonly double _value;
 
-        internal OpenCvSharp.Scalar ToScalar() => new OpenCvSharp.Scalar(V0);
+        internal OpenCvSharp.Scalar ToScalar() => new OpenCvSharp.Scalar(_value);
     }
 
     public struct Gray
@@ -86,7 +86,7 @@ namespace Emgu.CV.Structure
             Intensity = intensity;
         }
 
-        public double Intensity { get; set; }
+        public double Intensity { get; }
     }
 }
 
