@@ -7,14 +7,14 @@ namespace SudokuSolverMobile
         public static int[,] OneDimensionArrayToTwo(int[] array, int rowSize)
         {
             int rows = array.Length / rowSize;
-            int[,] grid = new int[rowSize, rows];
+            int[,] grid = new int[rows, rowSize];
 
             for (int i = 0; i < array.Length; i++)
             {
-                // Cell i lands at grid[i / 9, i % 9], so the first index picks the row of nine;
-                // for example, i = 20 goes to grid[2, 2].
-                int position = i % 9;
-                int col = (int)Math.Floor((double)i / 9d);
+                // Cell i lands at grid[i / rowSize, i % rowSize], so the first index picks the row;
+                // for example, with rowSize 9, i = 20 goes to grid[2, 2].
+                int position = i % rowSize;
+                int col = (int)Math.Floor((double)i / rowSize);
                 grid[col, position] = array[i];
             }
 
@@ -27,10 +27,10 @@ namespace SudokuSolverMobile
 
             for (var i = 0; i < result.Length; i++)
             {
-                // Reads cells back in the same row-major order, so result[i] = array[i / 9, i % 9]
-                // and a round trip restores the list.
-                int position = i % 9;
-                int col = (int)Math.Floor((double)i / 9d);
+                // Reads cells back in the same row-major order, so result[i] = array[i / n, i % n]
+                // with n the row length, and a round trip restores the list.
+                int position = i % array.GetLength(1);
+                int col = (int)Math.Floor((double)i / array.GetLength(1));
                 result[i] = array[col, position];
             }
 

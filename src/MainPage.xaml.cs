@@ -606,9 +606,9 @@ namespace SudokuSolverMobile
                     }
                 }
 
-                // The horizontal-line count is used as the bound here. Both line arrays hold 10
-                // entries, so the vertical lines are scanned in full.
-                for (int x = _gridHorizontalLinesPoints.GetLength(0) - 1; x > 0; x--)
+                // The scan starts at line 8: the horizontal lines can reach past the last vertical
+                // line, so a touch right of it still lands in column 8.
+                for (int x = _gridHorizontalLinesPoints.GetLength(0) - 2; x > 0; x--)
                 {
                     if (point.X > _gridVerticalLinesPoints[x].Start.X)
                     {
@@ -897,7 +897,7 @@ namespace SudokuSolverMobile
 
         private void DrawRectangle(SKCanvas canvas, SKPaint paint, PointPixels A, PointPixels B, PointPixels C, PointPixels D)
         {
-            var path = new SKPath();
+            using var path = new SKPath();
             path.MoveTo(A.X, A.Y);
             path.LineTo(B.X, B.Y);
             path.LineTo(C.X, C.Y);

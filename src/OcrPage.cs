@@ -88,19 +88,19 @@ namespace SudokuSolverMobile
 				for (int i = 0; i < digits.Count; counter++, i++)
 				{
 					var result = await RecognizeCharacter(digits[i], dataPath, lang);
-                    // Empty text means a blank cell (0); text longer than two characters or not
-                    // starting with a digit becomes -1.
+                    // Empty text means a blank cell (0); text longer than two characters, not
+                    // starting with a digit or not a number becomes -1.
                     if (string.IsNullOrEmpty(result))
                     {
 						numbers.Add(0);
 					}
-                    else if (result.Length > 2 || !char.IsDigit(result[0]))
+                    else if (result.Length > 2 || !char.IsDigit(result[0]) || !Int32.TryParse(result, out int number))
                     {
 						numbers.Add(-1);
 					}
                     else
                     {
-						numbers.Add(Int32.Parse(result));
+						numbers.Add(number);
 					}
 
 					// A line break follows every ninth value, one line per grid row.
@@ -582,7 +582,7 @@ namespace SudokuSolverMobile
 			CvInvoke.BitwiseNot(threshold, threshold);
 
 			// Dilate the image to increase the size of the outlines
-			if (skipDilate)
+			if (!skipDilate)
 			{
 				CvInvoke.Dilate(threshold, threshold, null, new Point(1, 1), 1, BorderType.Constant, new MCvScalar(1));
 			}

@@ -62,6 +62,19 @@ namespace SudokuSolverMobile.Tests
             Assert.Equal(new int[9, 9], phone.Board);
         }
 
+        [Fact]
+        public void TouchRightOfTheLastLineOnANarrowCanvasSelectsColumnEight()
+        {
+            using var phone = new PhoneSession();
+            // An 800 px canvas: 88 px cells end at 792, the horizontal lines at 795.
+            ((MainPage)((Xamarin.Forms.NavigationPage)phone.Phone.App.MainPage).RootPage).GenerateGridGeometry(800, 1400);
+
+            phone.Run("tap 264.5 71.2");
+            phone.TapKey(5);
+
+            Assert.Equal(5, phone.Board[0, 8]);
+        }
+
         [Theory]
         [InlineData(0, 8, 0, 4)] // same row
         [InlineData(8, 0, 4, 0)] // same column

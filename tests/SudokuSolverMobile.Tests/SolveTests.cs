@@ -69,6 +69,14 @@ namespace SudokuSolverMobile.Tests
             Assert.Equal(ToBoard(Unsolvable), board);
         }
 
+        [Fact]
+        public void HelpersKeepTheRowSize()
+        {
+            int[,] grid = Helpers.OneDimensionArrayToTwo(Enumerable.Range(0, 16).ToArray(), 4);
+
+            Assert.Equal(13, grid[3, 1]);
+        }
+
         private static int[,] ToBoard(string puzzle) =>
             Helpers.OneDimensionArrayToTwo(puzzle.PadRight(81, '0').Select(c => c - '0').ToArray(), 9);
 
