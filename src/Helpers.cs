@@ -1,5 +1,3 @@
-using System;
-
 namespace SudokuSolverMobile
 {
     public class Helpers
@@ -13,9 +11,9 @@ namespace SudokuSolverMobile
             {
                 // Cell i lands at grid[i / rowSize, i % rowSize], so the first index picks the row;
                 // for example, with rowSize 9, i = 20 goes to grid[2, 2].
-                int position = i % rowSize;
-                int col = (int)Math.Floor((double)i / rowSize);
-                grid[col, position] = array[i];
+                int column = i % rowSize;
+                int row = i / rowSize;
+                grid[row, column] = array[i];
             }
 
             return grid;
@@ -29,9 +27,9 @@ namespace SudokuSolverMobile
             {
                 // Reads cells back in the same row-major order, so result[i] = array[i / n, i % n]
                 // with n the row length, and a round trip restores the list.
-                int position = i % array.GetLength(1);
-                int col = (int)Math.Floor((double)i / array.GetLength(1));
-                result[i] = array[col, position];
+                int column = i % array.GetLength(1);
+                int row = i / array.GetLength(1);
+                result[i] = array[row, column];
             }
 
             return result;
