@@ -13,7 +13,6 @@ using SkiaSharp.Views.Forms;
 
 using Xamarin.Forms.Internals;
 
-using KeyboardNumber = System.Int32;
 using Xamarin.Forms.Xaml;
 
 namespace SudokuSolverMobile
@@ -154,7 +153,7 @@ namespace SudokuSolverMobile
             // units. These are scaled to canvas pixels here, still measured from the top of the
             // page.
             PointPixels touchPoint = new PointPixels
-                ((int)((canvasView.CanvasSize.Width * point.X / canvasView.Width)),
+                ((int)(canvasView.CanvasSize.Width * point.X / canvasView.Width),
                     (int)(canvasView.CanvasSize.Height * point.Y / canvasView.Height));
 
             // Moves the Y coordinate from page space into canvas space by removing the height of
@@ -513,7 +512,7 @@ namespace SudokuSolverMobile
             Cell cell = new Cell
             {
                 X = cellIndex % 3,
-                Y = (int)Math.Floor(cellIndex / 3.0)
+                Y = cellIndex / 3
             };
             return cell;
         }
@@ -649,7 +648,7 @@ namespace SudokuSolverMobile
             int rowAmount = 9;
             // The cell size is truncated to whole pixels, so up to eight pixels of width can be
             // left unused at the right.
-            int lineMargin = (int)(((double)(width - 2 * horizontalPadding)) / rowAmount);
+            int lineMargin = (width - 2 * horizontalPadding) / rowAmount;
 
             int start = verticalPadding;
             int padding = horizontalPadding;
@@ -659,7 +658,7 @@ namespace SudokuSolverMobile
                 _gridHorizontalLinesPoints[i].Start.X = horizontalPadding;
                 _gridHorizontalLinesPoints[i].Start.Y = start;
                 // Horizontal lines stop one thick-stroke width short of the right edge.
-                _gridHorizontalLinesPoints[i].End.X = width - horizontalPadding - (int)_thickLineThickness; ;
+                _gridHorizontalLinesPoints[i].End.X = width - horizontalPadding - (int)_thickLineThickness;
                 _gridHorizontalLinesPoints[i].End.Y = start;
 
 
@@ -692,7 +691,7 @@ namespace SudokuSolverMobile
                     {
                         // The paint centres text horizontally, so X is the middle of the cell.
                         // Example: column 2 with 120 px cells gives X = 240 + 60 = 300.
-                        _gridCharacterPoints[j, i].X = padding + (int)(lineMargin / 2f);
+                        _gridCharacterPoints[j, i].X = padding + lineMargin / 2;
                     }
                 }
 
@@ -716,10 +715,10 @@ namespace SudokuSolverMobile
             _keypadRectanglePoints[2] = new PointPixels(width, cornerY);
             _keypadRectanglePoints[3] = new PointPixels(width, cornerX);
 
-            int offsetHeight = (int)((cornerY - cornerX) / 3.0);
+            int offsetHeight = keypadHeight / 3;
             // The keypad has three rows and four columns. The first three columns hold the digits,
             // and the fourth holds clear.
-            int offsetWidth = (int)(width / 4.0);
+            int offsetWidth = width / 4;
 
             int rectStartY = cornerX;
             int start = 0;
@@ -746,7 +745,7 @@ namespace SudokuSolverMobile
 
             for(int i = 0; i < 3; i++)
             {
-                int keypadCharacterX = horizontalPadding + (int)(offsetWidth/2.0f);
+                int keypadCharacterX = horizontalPadding + offsetWidth / 2;
                 for(int j = 0; j < 3; j++)
                 {
                     _keypadCharacterPoints[j + i * 3] = new PointPixels(keypadCharacterX, keypadCharacterY);
@@ -757,7 +756,7 @@ namespace SudokuSolverMobile
 
             // The last label slot is the clear key, centred in the fourth column at the middle of
             // the keypad's height.
-            _keypadCharacterPoints[_keypadCharacterPoints.GetLength(0) - 1] = new PointPixels(width - (int)(offsetWidth/2.0), cornerX + (int)(keypadHeight/2.0));
+            _keypadCharacterPoints[_keypadCharacterPoints.GetLength(0) - 1] = new PointPixels(width - offsetWidth / 2, cornerX + keypadHeight / 2);
         }
 
         ///<summary>
@@ -848,11 +847,11 @@ namespace SudokuSolverMobile
                     // Only the digits 1–9 are drawn. -1 shows as "?", and 0 stays blank.
                     if (_sudokuArray[j, i] > 0 && _sudokuArray[j, i] < 10)
                     {
-                        canvas.DrawText(_sudokuArray[j, i].ToString(), (float)characterPoints[j,i].X, (float)characterPoints[j, i].Y, _gridTextPaint);
+                        canvas.DrawText(_sudokuArray[j, i].ToString(), characterPoints[j, i].X, characterPoints[j, i].Y, _gridTextPaint);
                     }
                     else if(_sudokuArray[j, i] == -1)
                     {
-                        canvas.DrawText("?", (float)characterPoints[j, i].X, (float)characterPoints[j, i].Y, _gridTextPaint);
+                        canvas.DrawText("?", characterPoints[j, i].X, characterPoints[j, i].Y, _gridTextPaint);
                     }
                 }
             }
@@ -860,16 +859,16 @@ namespace SudokuSolverMobile
 
         private void DrawKeyboardNumbers(SKCanvas canvas)
         {
-            KeyboardNumber value = 1;
+            int value = 1;
             // Draws the nine digits 1–9 in the first nine slots. The tenth slot is used for the
             // clear label.
             for (int i = 0; i < _keypadCharacterPoints.GetLength(0) - 1; i++)
             {
-                canvas.DrawText(value.ToString(), (float)_keypadCharacterPoints[i].X, (float)_keypadCharacterPoints[i].Y, _keyboardTextPaint);
+                canvas.DrawText(value.ToString(), _keypadCharacterPoints[i].X, _keypadCharacterPoints[i].Y, _keyboardTextPaint);
                 value++;
             }
 
-            canvas.DrawText("clear", (float)_keypadCharacterPoints[9].X, (float)_keypadCharacterPoints[9].Y, _keyboardTextPaint);
+            canvas.DrawText("clear", _keypadCharacterPoints[9].X, _keypadCharacterPoints[9].Y, _keyboardTextPaint);
 
         }
 
