@@ -162,12 +162,12 @@ namespace SudokuSolverMobile
 
             // The grid's bounding box: X span from the first horizontal line, Y span from the
             // first vertical line.
-            PointPixels cellA = new PointPixels(_gridHorizontalLinesPoints[0].Start.X, _gridVerticalLinesPoints[0].Start.Y);
-            PointPixels cellB = new PointPixels(_gridHorizontalLinesPoints[0].End.X, _gridVerticalLinesPoints[0].End.Y);
+            PointPixels gridTopLeft = new PointPixels(_gridHorizontalLinesPoints[0].Start.X, _gridVerticalLinesPoints[0].Start.Y);
+            PointPixels gridBottomRight = new PointPixels(_gridHorizontalLinesPoints[0].End.X, _gridVerticalLinesPoints[0].End.Y);
 
             // Only a press changes anything. A touch outside both the grid and the keypad returns
             // early and skips the redraw.
-            if (CheckWithinRectangle(touchPoint, cellA, cellB))
+            if (CheckWithinRectangle(touchPoint, gridTopLeft, gridBottomRight))
             {
                 switch (args.Type)
                 {
@@ -367,13 +367,13 @@ namespace SudokuSolverMobile
             }
 
             //add all empty cell with '?'
-            for(int y = 0; y < 9; y++)
+            for(int column = 0; column < 9; column++)
             {
-                for (int x = 0; x < 9; x++)
+                for (int row = 0; row < 9; row++)
                 {
-                    if(IsNotValue(x, y, -1) == false)
+                    if(IsNotValue(row, column, -1) == false)
                     {
-                        _uncertainFields.Add(new PointPixels(y, x));
+                        _uncertainFields.Add(new PointPixels(column, row));
                     }
                 }
             }
@@ -407,15 +407,15 @@ namespace SudokuSolverMobile
         }
 
         /// <summary>
-        /// Given a column, row and a value, indicates whether particular field contains the given value
+        /// Given a row, column and a value, indicates whether particular field contains the given value
         /// </summary>
-        /// <param name="column"></param>
         /// <param name="row"></param>
+        /// <param name="column"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        bool IsNotValue(int column, int row, int value)
+        bool IsNotValue(int row, int column, int value)
         {
-            if (_sudokuArray[column, row] == value)
+            if (_sudokuArray[row, column] == value)
             {
                 return false;
             }
@@ -587,12 +587,12 @@ namespace SudokuSolverMobile
 
         Cell GetGridCell(PointPixels point)
         {
-            PointPixels cellA = new PointPixels(_gridHorizontalLinesPoints[0].Start.X, _gridVerticalLinesPoints[0].Start.Y);
-            PointPixels cellB = new PointPixels(_gridHorizontalLinesPoints[0].End.X, _gridVerticalLinesPoints[0].End.Y);
+            PointPixels gridTopLeft = new PointPixels(_gridHorizontalLinesPoints[0].Start.X, _gridVerticalLinesPoints[0].Start.Y);
+            PointPixels gridBottomRight = new PointPixels(_gridHorizontalLinesPoints[0].End.X, _gridVerticalLinesPoints[0].End.Y);
             Cell cell = new Cell();
 
             // A point outside the grid keeps the default cell (0, 0).
-            if (CheckWithinRectangle(point, cellA, cellB))
+            if (CheckWithinRectangle(point, gridTopLeft, gridBottomRight))
             {
                 // The loop stops before index 0, so the cell stays 0 when the touch is above line
                 // 1. A point inside the grid gives cell indices from 0 to 8.
@@ -607,7 +607,7 @@ namespace SudokuSolverMobile
 
                 // The scan starts at line 8: the horizontal lines can reach past the last vertical
                 // line, so a touch right of it still lands in column 8.
-                for (int x = _gridHorizontalLinesPoints.GetLength(0) - 2; x > 0; x--)
+                for (int x = _gridVerticalLinesPoints.GetLength(0) - 2; x > 0; x--)
                 {
                     if (point.X > _gridVerticalLinesPoints[x].Start.X)
                     {
@@ -703,24 +703,24 @@ namespace SudokuSolverMobile
         public void GenerateKeypadGeometry(int width, int height,
             int verticalPadding = 0, int horizontalPadding = 0)
         {
-            // Despite its name, cornerX holds a Y coordinate: the bottom grid line, which is where
-            // the keypad starts. The keypad fills the space from there down to the canvas bottom.
-            int cornerX = _gridHorizontalLinesPoints[_gridHorizontalLines.Length - 1].Start.Y;
-            int cornerY = height;
+            // The keypad starts at the bottom grid line and fills the space from there down to the
+            // canvas bottom.
+            int keypadTop = _gridHorizontalLinesPoints[_gridHorizontalLines.Length - 1].Start.Y;
+            int keypadBottom = height;
 
-            int keypadHeight = cornerY - cornerX;
+            int keypadHeight = keypadBottom - keypadTop;
 
-            _keypadRectanglePoints[0] = new PointPixels(0, cornerX);
-            _keypadRectanglePoints[1] = new PointPixels(0, cornerY);
-            _keypadRectanglePoints[2] = new PointPixels(width, cornerY);
-            _keypadRectanglePoints[3] = new PointPixels(width, cornerX);
+            _keypadRectanglePoints[0] = new PointPixels(0, keypadTop);
+            _keypadRectanglePoints[1] = new PointPixels(0, keypadBottom);
+            _keypadRectanglePoints[2] = new PointPixels(width, keypadBottom);
+            _keypadRectanglePoints[3] = new PointPixels(width, keypadTop);
 
             int offsetHeight = keypadHeight / 3;
             // The keypad has three rows and four columns. The first three columns hold the digits,
             // and the fourth holds clear.
             int offsetWidth = width / 4;
 
-            int rectStartY = cornerX;
+            int rectStartY = keypadTop;
             int start = 0;
 
             for(int i = 0; i < _keypadHorizontalLinesPoints.GetLength(0); i++)
@@ -734,14 +734,14 @@ namespace SudokuSolverMobile
             }
             for (int i = 0; i < _keypadVerticalLinesPoints.GetLength(0); i++)
             {
-                _keypadVerticalLinesPoints[i].Start = new PointPixels(start, cornerX);
-                _keypadVerticalLinesPoints[i].End = new PointPixels(start, cornerY);
+                _keypadVerticalLinesPoints[i].Start = new PointPixels(start, keypadTop);
+                _keypadVerticalLinesPoints[i].End = new PointPixels(start, keypadBottom);
 
                 start += offsetWidth;
             }
 
             // Digit baselines sit at about 62% of each key's height.
-            int keypadCharacterY = cornerX + (int)(offsetHeight / 1.6f);
+            int keypadCharacterY = keypadTop + (int)(offsetHeight / 1.6f);
 
             for(int i = 0; i < 3; i++)
             {
@@ -756,7 +756,7 @@ namespace SudokuSolverMobile
 
             // The last label slot is the clear key, centred in the fourth column at the middle of
             // the keypad's height.
-            _keypadCharacterPoints[_keypadCharacterPoints.GetLength(0) - 1] = new PointPixels(width - offsetWidth / 2, cornerX + keypadHeight / 2);
+            _keypadCharacterPoints[_keypadCharacterPoints.GetLength(0) - 1] = new PointPixels(width - offsetWidth / 2, keypadTop + keypadHeight / 2);
         }
 
         ///<summary>
