@@ -75,8 +75,8 @@ namespace SudokuSolverMobile
 				string lang = "eng";
 				IDevicePathsService devicePathsService = DependencyService.Get<IDevicePathsService>();
 				String folder = devicePathsService.GetDownloadsPath();
-				String externalStorageState = devicePathsService.GetExternalStorageDirectory();
-				String dataPath = Path.Combine(externalStorageState, folder, "tessdata");
+				String externalStorageDirectory = devicePathsService.GetExternalStorageDirectory();
+				String dataPath = Path.Combine(externalStorageDirectory, folder, "tessdata");
 				// The language files must exist before the first RecognizeCharacter call creates
 				// the engine; each is downloaded only when its file is absent.
 				TesseractDownloadLangFile(dataPath, lang);
@@ -473,41 +473,41 @@ namespace SudokuSolverMobile
 
 			// Starts at half the rows plus half the columns, so only contour points whose x+y
 			// falls below that can become the top-left corner.
-			int tempLowerRight = (inputMatrix.Rows / 2) + (inputMatrix.Cols / 2);
-			int upperRightDistanceFromOrigin = 0;
-			int upperLeftDistanceFromOrigin = 0;
-			int lowerLeftDistanceFromOrigin = 0;
+			int smallestSum = (inputMatrix.Rows / 2) + (inputMatrix.Cols / 2);
+			int largestSum = 0;
+			int smallestDifference = 0;
+			int largestDifference = 0;
 
 			// Top-left has the smallest x+y and bottom-right the largest; top-right has the
 			// largest x−y and bottom-left the smallest. A corner that no point beats stays at
 			// (0,0).
 			for (int i = 0; i < biggestContour.Size; i++)
 			{
-				var pointx1 = biggestContour[i].X + biggestContour[i].Y;
+				var sum = biggestContour[i].X + biggestContour[i].Y;
 
-				if (pointx1 > upperRightDistanceFromOrigin)
+				if (sum > largestSum)
 				{
-					upperRightDistanceFromOrigin = pointx1;
+					largestSum = sum;
 					bottomRight = biggestContour[i];
 				}
 
-				if (pointx1 < tempLowerRight)
+				if (sum < smallestSum)
 				{
-					tempLowerRight = pointx1;
+					smallestSum = sum;
 					upperLeft = biggestContour[i];
 				}
 
-				var pointy2 = biggestContour[i].X - biggestContour[i].Y;
+				var difference = biggestContour[i].X - biggestContour[i].Y;
 
-				if (pointy2 > lowerLeftDistanceFromOrigin)
+				if (difference > largestDifference)
 				{
-					lowerLeftDistanceFromOrigin = pointy2;
+					largestDifference = difference;
 					upperRight = biggestContour[i];
 				}
 
-				if (pointy2 < upperLeftDistanceFromOrigin)
+				if (difference < smallestDifference)
 				{
-					upperLeftDistanceFromOrigin = pointy2;
+					smallestDifference = difference;
 					bottomLeft = biggestContour[i];
 				}
 			}
@@ -530,16 +530,16 @@ namespace SudokuSolverMobile
 				{
 					// A contour with any point at x = 0 is never chosen; if no contour qualifies,
 					// index 0 is returned.
-					bool didntTouchLeftWall = false;
+					bool touchesLeftWall = false;
 					for (int j = 0; j < contours[i].Size; j++)
 					{
 						if (contours[i][j].X == 0)
 						{
-							didntTouchLeftWall = true;
+							touchesLeftWall = true;
 							break;
 						}
 					}
-					if (!didntTouchLeftWall)
+					if (!touchesLeftWall)
 					{
 						biggestContourArea = currentContourArea;
 						biggestContourIndex = i;
