@@ -70,7 +70,7 @@ namespace SudokuSolverMobile
 
 				var squares = InferGrid(img);
 				
-				var digits = (await GetDigits(img, squares, 28));
+				var digits = await GetDigits(img, squares, 28);
 
 				string lang = "eng";
 				IDevicePathsService devicePathsService = DependencyService.Get<IDevicePathsService>();
@@ -142,7 +142,7 @@ namespace SudokuSolverMobile
 
 		/// <summary>
 		/// Returns one normalised size×size image per entry of squares, in the same order; a cell
-		/// that throws is replaced by an all-black 28×28 image, so the list never drops or reorders
+		/// that throws is replaced by an all-black size×size image, so the list never drops or reorders
 		/// cells.
 		/// </summary>
 		private async Task<List<Mat>> GetDigits(Mat image, List<Point[]> squares, int size)
@@ -163,7 +163,7 @@ namespace SudokuSolverMobile
 				}
 				catch
 				{
-					extractedDigits.Add(GenerateFilledMat(28, 0));
+					extractedDigits.Add(GenerateFilledMat(size, 0));
 				}
 			}
 			
@@ -223,9 +223,9 @@ namespace SudokuSolverMobile
 			// 5, left 9, right 10.
 			if (height > width)
 			{
-				top = (int)(margin * 1.0 / 2);
+				top = margin / 2;
 				bottom = top;
-				double ratio = ((size * 1.0) - (margin * 1.0)) / (height * 1.0);
+				double ratio = (double)(size - margin) / height;
 				width = Scale(ratio, width);
 				height = Scale(ratio, height);
 				var padding = CentrePad(width, size);
@@ -234,9 +234,9 @@ namespace SudokuSolverMobile
 			}
 			else
 			{
-				left = (int)((margin * 1.0) / 2);
+				left = margin / 2;
 				right = left;
-				double ratio = ((size * 1.0) - (margin * 1.0)) / (width * 1.0);
+				double ratio = (double)(size - margin) / width;
 				width = Scale(ratio, width);
 				height = Scale(ratio, height);
 				var padding = CentrePad(height, size);
@@ -255,16 +255,16 @@ namespace SudokuSolverMobile
 
 		private Point CentrePad(int length, int desiredSize)
 		{
-			var x = (((desiredSize * 1.0) - (length * 1.0)) / 2.0);
+			var x = (desiredSize - length) / 2.0;
 			// For an odd length the second side gets one extra pixel.
 			var y = (length % 2 == 0) ? x : x + 1;
 
 			return new Point { X = (int)x, Y = (int)y };
 		}
 
-		private int Scale(double r, int w)
+		private int Scale(double ratio, int length)
 		{
-			return (int)(r * w);
+			return (int)(ratio * length);
 		}
 
 		/// <summary>
